@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 using Toolkit;
 using Toolkit.Net.Mail.POP3;
 using Toolkit.Net;
@@ -10,6 +12,7 @@ namespace めるちぇく {
 	/// </summary>
 	[Serializable]
 	public class Account : ICloneable {
+		// The fixed key reads only passwords saved before; SetPass protects them for the current user.
 		private static AESCrypt crypt = new AESCrypt("hoge");
 		public bool Enable = true;
 		public string Server = "";
@@ -59,11 +62,16 @@ namespace めるちぇく {
 		}
 
 		public string GetPass() {
-			return crypt.DecodeString(Pass);
+			try {
+				return Encoding.UTF8.GetString(ProtectedData.Unprotect(Pass, null, DataProtectionScope.CurrentUser));
+			} catch (CryptographicException) {
+				// The empty default, or bytes saved under the fixed key.
+				return crypt.DecodeString(Pass);
+			}
 		}
 
 		public void SetPass(string s) {
-			Pass = crypt.EncodeString(s);
+			Pass = ProtectedData.Protect(Encoding.UTF8.GetBytes(s), null, DataProtectionScope.CurrentUser);
 		}
 
 		/// <summary>

@@ -51,10 +51,11 @@ namespace めるちぇく {
 				psi.Arguments = Environment.ExpandEnvironmentVariables(owner.Config.MailerArgs);
 				psi.ErrorDialog = true;
 				psi.ErrorDialogParentHandle = this.Handle;
-				System.Diagnostics.Process proc = System.Diagnostics.Process.Start(psi);
-				// Any start failure, including a null process, ends here without hiding the
-				// notice.
-				proc.WaitForInputIdle(3000);
+				using (System.Diagnostics.Process proc = System.Diagnostics.Process.Start(psi)) {
+					// Any start failure, including a null process, ends here without hiding the
+					// notice.
+					proc.WaitForInputIdle(3000);
+				}
 			} catch {
 				return;
 			}
@@ -172,6 +173,7 @@ namespace めるちぇく {
 						try {
 							sp.Play();
 						} catch (System.IO.FileNotFoundException) {
+						} catch (InvalidOperationException) {
 						}
 					}
 				}

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using Toolkit;
 using Toolkit.Net;
 using Xunit;
 using めるちぇく;
@@ -163,6 +164,10 @@ public class Tests : IDisposable {
 		account.SetPass("パスword");
 		Assert.Equal("パスword", account.GetPass());
 		Assert.DoesNotContain("word", Encoding.UTF8.GetString(account.Pass));
+		// The key in the program alone does not read it, yet passwords saved under that key still do.
+		Assert.ThrowsAny<Exception>(() => Assert.Equal("パスword", new AESCrypt("hoge").DecodeString(account.Pass)));
+		account.Pass = new AESCrypt("hoge").EncodeString("old");
+		Assert.Equal("old", account.GetPass());
 	}
 
 	[Fact]
