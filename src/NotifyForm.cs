@@ -107,11 +107,11 @@ namespace めるちぇく {
 		protected override void WndProc(ref Message m) {
 			base.WndProc (ref m);
 			// When ShowZOrder is 0, every window-position message carrying a WINDOWPOS is
-			// rewritten so the form is inserted with handle 1, matching HWND_BOTTOM in the enum
-			// above. The base handler runs first, so only the copy in LParam changes.
+			// rewritten so the form is inserted at the bottom. The base handler runs first, so
+			// only the copy in LParam changes.
 			if (owner.Config.ShowZOrder == 0 && m.Msg == 0x46) {
 				WINDOWPOS pos = (WINDOWPOS)Marshal.PtrToStructure(m.LParam, typeof(WINDOWPOS));
-				pos.hwndInsertAfter = (IntPtr)1;
+				pos.hwndInsertAfter = (IntPtr)SetWindowsPosPosition.HWND_BOTTOM;
 				Marshal.StructureToPtr(pos, m.LParam, false);
 			}
 		}
