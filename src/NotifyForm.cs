@@ -164,9 +164,9 @@ namespace めるちぇく {
 			if (show) {
 				// Capture visibility before ShowWindow makes the form visible, so a notice already
 				// on screen stays silent.
-				bool eq = owner.Config.NoSoundOnShown && this.Visible;
+				bool silent = owner.Config.NoSoundOnShown && this.Visible;
 				ShowWindow();
-				if (!eq) {
+				if (!silent) {
 					if (owner.Config.BeepOnShow) System.Console.Beep(528, 0100);
 					if (owner.Config.WavOnShow) {
 						System.Media.SoundPlayer sp = new System.Media.SoundPlayer(Environment.ExpandEnvironmentVariables(owner.Config.WavFile));
