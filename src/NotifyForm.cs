@@ -167,7 +167,7 @@ namespace めるちぇく {
 				bool silent = owner.Config.NoSoundOnShown && this.Visible;
 				ShowWindow();
 				if (!silent) {
-					if (owner.Config.BeepOnShow) System.Console.Beep(528, 0100);
+					if (owner.Config.BeepOnShow) System.Console.Beep(528, 100);
 					if (owner.Config.WavOnShow) {
 						System.Media.SoundPlayer sp = new System.Media.SoundPlayer(Environment.ExpandEnvironmentVariables(owner.Config.WavFile));
 						try {
