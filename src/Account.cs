@@ -42,8 +42,7 @@ namespace めるちぇく {
 		}
 
 		public override string ToString() {
-			string str = (Enable ? @"● " : @"× ");
-			return str + GetMailAddress();
+			return (Enable ? @"● " : @"× ") + GetMailAddress();
 		}
 
 		public string GetMailAddress() {
