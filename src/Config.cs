@@ -13,10 +13,10 @@ namespace めるちぇく {
 		/// The unit is not shown in this class; the default is 1800.
 		/// </summary>
 		public int CheckInterval = 1800;
-		public int DisplayPos;
 		/// <summary>
 		/// DisplayPos, ShowPos and ShowZOrder are indexes, and NotifyForm interprets the last two.
 		/// </summary>
+		public int DisplayPos;
 		public int DoubleClick = 2;
 		public string Mailer = @"%ProgramFiles%\Mozilla\Mozilla.exe";
 		public string MailerArgs = "-mail";
