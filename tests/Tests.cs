@@ -10,7 +10,7 @@ using Xunit;
 using めるちぇく;
 
 /// <summary>
-/// The jobs, through DummyForm owning NotifyForm with its Config, as Program joins them. Run under Xvfb.
+/// What the program does, through DummyForm owning NotifyForm with its Config, as Program joins them. Run under Xvfb.
 /// </summary>
 public class Tests : IDisposable {
 	// Config keeps its file beside the running program, here the test host.
